@@ -14,10 +14,17 @@ namespace KNmIcsapBD.Tests
     public class ServidorFixture : IDisposable
     {
         public string Puerto { get; private set; }
+        readonly string g_exe;
         Process g_proceso;
 
         public ServidorFixture()
         {
+            DirectoryInfo salida = new DirectoryInfo(AppContext.BaseDirectory);
+            DirectoryInfo raiz = salida;
+            while (!File.Exists(Path.Combine(raiz.FullName, "KNmIcsapBD.slnx")))
+                raiz = raiz.Parent;
+            // The stand-in is built with the same configuration as the tests.
+            g_exe = Path.Combine(raiz.FullName, "stubs", "AppServer", "bin", salida.Parent.Name, "net48", "AppServer.exe");
             Puerto = PuertoLibre();
             Inicia();
         }
@@ -33,13 +40,7 @@ namespace KNmIcsapBD.Tests
 
         void Inicia()
         {
-            DirectoryInfo salida = new DirectoryInfo(AppContext.BaseDirectory);
-            DirectoryInfo raiz = salida;
-            while (!File.Exists(Path.Combine(raiz.FullName, "KNmIcsapBD.slnx")))
-                raiz = raiz.Parent;
-            // The stand-in is built with the same configuration as the tests.
-            string exe = Path.Combine(raiz.FullName, "stubs", "AppServer", "bin", salida.Parent.Name, "net48", "AppServer.exe");
-            g_proceso = Process.Start(new ProcessStartInfo("mono", exe + " " + Puerto) { RedirectStandardOutput = true });
+            g_proceso = Process.Start(new ProcessStartInfo("mono", g_exe + " " + Puerto) { RedirectStandardOutput = true });
             g_proceso.StandardOutput.ReadLine();
         }
 
