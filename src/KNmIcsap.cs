@@ -63,8 +63,8 @@ public class KNmIcsap : IKNmIcsap, Midas.IAppServer, IDisposable
     }
 
      /// <summary>
-     /// Retries once after reconnecting when the channel drops or times out. The retry is outside
-     /// any handler, so a second failure reaches the COM caller unwrapped.
+     /// Reconnects when the channel drops or times out, but does not send the delta again: the
+     /// server may have applied it already. The caller gets the session-expired text.
      /// </summary>
      public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)                             
      {
@@ -92,31 +92,14 @@ public class KNmIcsap : IKNmIcsap, Midas.IAppServer, IDisposable
          catch(CommunicationException error)
          {
              InicializaServer();
-           
-             returnObject = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-             if (returnObject == null)
-             {
-                 return DBNull.Value;
-             }
-             else
-             {
-                 return returnObject;
-             }
 
+             throw new COMException(error.GetType().FullName + Message);
          }
          catch (TimeoutException exception)
          {
              InicializaServer();
 
-             returnObject = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-             if (returnObject == null)
-             {
-                 return DBNull.Value;
-             }
-             else
-             {
-                 return returnObject;
-             }
+             throw new COMException(exception.GetType().FullName + Message);
          }
          catch (Exception Error)
          {
@@ -341,11 +324,15 @@ public class KNmIcsap : IKNmIcsap, Midas.IAppServer, IDisposable
      }
        
      /// <summary>
-     /// Replaces the channel without closing the previous one. The two values are passed to
+     /// Aborts the previous channel, if any, and replaces it. The two values are passed to
      /// ServiceWrapper as they are.
      /// </summary>
      public void Set_Appserver(string valueA, string valueB)                    
      {
+         if (com != null)
+         {
+             ((IClientChannel)com).Abort();
+         }
          g_valueA = valueA;
          g_valueB = valueB;
          com = new ServiceWrapper<KNmIcsapBD.ServiceReference.IAppServerService>(valueA, valueB).Channel;
@@ -591,8 +578,8 @@ public class KNmIcsap : IKNmIcsap, Midas.IAppServer, IDisposable
 
 
      /// <summary>
-     /// Retries after a reconnect just like AS_ApplyUpdates, so a statement whose first send failed
-     /// in transit may run twice on the server.
+     /// Reconnects like AS_ApplyUpdates and does not send the statement again, since the server may
+     /// have run it already.
      /// </summary>
      public int EjecutarSQL(object pDataIN, out object pDataOUT, out String pStError)              
      {
@@ -616,25 +603,13 @@ public class KNmIcsap : IKNmIcsap, Midas.IAppServer, IDisposable
          {
              InicializaServer();
 
-             object[] lData = (object[])pDataIN;
-             object[] ldataOUT;
-             int returnInt = com.EjecutarSQL(lData, out ldataOUT, out pStError);
-
-             pDataOUT = ldataOUT;
-
-             return returnInt;
+             throw new COMException(Error.GetType().FullName + "  " + Message);
          }
          catch (TimeoutException error)
          {
              InicializaServer();
 
-             object[] lData = (object[])pDataIN;
-             object[] ldataOUT;
-             int returnInt = com.EjecutarSQL(lData, out ldataOUT, out pStError);
-
-             pDataOUT = ldataOUT;
-
-             return returnInt;
+             throw new COMException(error.GetType().FullName + "  " + Message);
          }
          catch (Exception Error)
          {

@@ -188,6 +188,8 @@ namespace KNmIcsapBD.Tests
         {
             KNmIcsap reconecta = g_servidor.Conecta();
             KNmIcsap generico = g_servidor.Conecta();
+            KNmIcsap sql = g_servidor.Conecta();
+            KNmIcsap delta = g_servidor.Conecta();
             g_servidor.Reinicia();
 
             int registros;
@@ -199,12 +201,20 @@ namespace KNmIcsapBD.Tests
                 Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente",
                     Assert.Throws<COMException>(() => generico.Generic(new object[] { "a" }, out owner)).Message);
 
-            // The replayed login was the first one on the new server.
+            // EjecutarSQL and AS_ApplyUpdates reconnect, but do not send again what may have run.
+            string error;
+            int errores;
+            Assert.EndsWith("por favor ingrese nuevamente", Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "UPDATE T" }, out owner, out error)).Message);
+            Assert.EndsWith("por favor ingrese nuevamente", Assert.Throws<COMException>(() => delta.AS_ApplyUpdates("dsp", "d", 0, out errores, ref owner)).Message);
+
+            // The replayed logins were the first three on the new server.
             object datos;
             using (g_servidor.Conecta("luis", out datos))
             {
-                Assert.Equal(2, ((object[])datos)[1]);
+                Assert.Equal(4, ((object[])datos)[1]);
             }
+            sql.Dispose();
+            delta.Dispose();
             reconecta.Dispose();
             generico.Dispose(); // aborts the faulted channel, no throw
         }
