@@ -7,6 +7,7 @@ namespace AppServer
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using System.Reflection;
     using System.ServiceModel;
     using System.ServiceModel.Channels;
     using System.ServiceModel.Description;
@@ -206,6 +207,17 @@ namespace AppServer
         }
     }
 
+    /// <summary>
+    /// Mono's net.tcp listener checks each new connection against the channels it has accepted,
+    /// and loses the connection (its open then times out) when one of them is closing and its
+    /// socket is already disposed.
+    /// Put in place of that list, this one keeps nothing, so the check never runs.
+    /// </summary>
+    class SinCanales<T> : SynchronizedCollection<T>
+    {
+        protected override void InsertItem(int index, T item) { }
+    }
+
     class Program
     {
         static void Main(string[] args)
@@ -214,6 +226,10 @@ namespace AppServer
             ServiceEndpoint endpoint = host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(SecurityMode.None), "net.tcp://127.0.0.1:" + args[0] + "/");
             endpoint.Behaviors.Add(new Relaciona());
             host.Open();
+            BindingFlags privado = BindingFlags.NonPublic | BindingFlags.Instance;
+            object listener = host.ChannelDispatchers[0].Listener;
+            listener = listener.GetType().GetField("inner_listener", privado).GetValue(listener);
+            listener.GetType().GetField("accepted_channels", privado).SetValue(listener, new SinCanales<IDuplexSessionChannel>());
             Console.WriteLine("AppServer escuchando en " + endpoint.Address);
             Thread.Sleep(Timeout.Infinite);
         }
