@@ -335,7 +335,7 @@ public class KNmIcsap : IKNmIcsap, Midas.IAppServer, IDisposable
          }
          g_valueA = valueA;
          g_valueB = valueB;
-         com = new ServiceWrapper<KNmIcsapBD.ServiceReference.IAppServerService>(valueA, valueB).Channel;
+         com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
      }
        
      /// <summary>
