@@ -153,7 +153,7 @@ public class KNmIcsap : IKNmIcsap, Midas.IAppServer, IDisposable
          {
              throw new COMException(Error.Message);
          }
-         catch (CommunicationException error)
+         catch (CommunicationException)
          {
              InicializaServer();
 
@@ -161,7 +161,7 @@ public class KNmIcsap : IKNmIcsap, Midas.IAppServer, IDisposable
              Params = "";
              return returnObject;
          }
-         catch (TimeoutException exception)
+         catch (TimeoutException)
          {
              InicializaServer();
 
@@ -199,7 +199,7 @@ public class KNmIcsap : IKNmIcsap, Midas.IAppServer, IDisposable
          {
              throw new COMException(Error.Message);
          }
-         catch (CommunicationException error)
+         catch (CommunicationException)
          {
              InicializaServer();
 
@@ -227,7 +227,7 @@ public class KNmIcsap : IKNmIcsap, Midas.IAppServer, IDisposable
          {
              throw new COMException(Error.Message);
          }
-         catch (CommunicationException error)
+         catch (CommunicationException)
          {
              InicializaServer();
 
@@ -254,7 +254,7 @@ public class KNmIcsap : IKNmIcsap, Midas.IAppServer, IDisposable
          {
              throw new COMException(Error.Message);
          }
-         catch (CommunicationException error)
+         catch (CommunicationException)
          {
              InicializaServer();
 
@@ -281,7 +281,7 @@ public class KNmIcsap : IKNmIcsap, Midas.IAppServer, IDisposable
          {
              throw new COMException(Error.Message);
          }
-         catch (CommunicationException error)
+         catch (CommunicationException)
          {
              InicializaServer();
 
