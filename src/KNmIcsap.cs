@@ -523,8 +523,7 @@ public class KNmIcsap : IKNmIcsap, Midas.IAppServer, IDisposable
          try
          {
              object[] lDataIN = (object[])pDataIN;
-             int returnInt = com.GenerarRMT(lDataIN);
-             return returnInt;
+             return com.GenerarRMT(lDataIN);
          }
 
          catch (FaultException Error)
