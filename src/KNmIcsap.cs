@@ -132,7 +132,7 @@ public class KNmIcsap : IKNmIcsap, Midas.IAppServer, IDisposable
 
 
          object[] lParams;
-         if(Params is object[] && !(Params is DBNull))
+         if(Params is object[])
          {
              lParams = (object[])Params;
          }
