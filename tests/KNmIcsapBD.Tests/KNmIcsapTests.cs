@@ -5,7 +5,7 @@ namespace KNmIcsapBD.Tests
     using Xunit;
 
     /// <summary>
-    /// Each job of KNmIcsap against the stand-in application server, then the branches they rest on.
+    /// Each operation of KNmIcsap against the stand-in application server, then the branches they rest on.
     /// </summary>
     [Collection("Servidor")]
     public class KNmIcsapTests
